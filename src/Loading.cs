@@ -1,0 +1,37 @@
+using System;
+using System.Windows;
+
+using Ixtelin.Storage;
+using Ixtelin.Daltevia.Common;
+using System.Timers;
+using System.Windows.Threading;
+using Ixtelin.SynapseLoginDialog;
+
+namespace Ixtelin.Daltevia.Settings
+{
+    public class Loading
+    {
+        static public LoadingDialog dlg;
+        static public void Create()
+        {
+            dlg = new LoadingDialog();
+        }
+
+        /// <summary>
+        /// Blocks the caller until the dialog closes. It does nothing unless Create has run first.
+        /// </summary>
+        static public void ShowMe()
+        {
+            if(dlg != null)
+                dlg.ShowDialog();
+        }
+
+        static public void HideMe()
+        {
+            if (dlg != null)
+                dlg.Close();
+            // Forces a collection after closing, even when dlg is null.
+            System.GC.Collect();
+        }
+    }
+}
