@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using Ixtelin.Daltevia.Settings.Properties;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using Ixtelin.Synapse.Log;
 using System.Diagnostics;
 using System.Windows.Navigation;
 

@@ -3,11 +3,8 @@ using System.Windows;
 using System.Text;
 using System.Threading;
 
-using Ixtelin.Synapse.Log;
-
 using Ixtelin.Storage;
 using Ixtelin.Daltevia.Common;
-using Ixtelin.Rzm;
 
 namespace Ixtelin.Daltevia.Settings
 {

@@ -5,7 +5,6 @@ using Ixtelin.Storage;
 using Ixtelin.Daltevia.Common;
 using System.Timers;
 using System.Windows.Threading;
-using Ixtelin.SynapseLoginDialog;
 
 namespace Ixtelin.Daltevia.Settings
 {
