@@ -104,10 +104,9 @@ namespace Ixtelin.Daltevia.Settings.Tests
         }
 
         [Fact]
-        public void GetUpdateInfoWithNoPendingUpdatesListsAllInstalled()
+        public void GetUpdateInfoWithNoCurrentListListsAllInstalled()
         {
             WriteFile("installed.txt", "Daltevia|1.0|1|0", "Mouse|2.0|2|42");
-            WriteFile("Daltevia.updates.txt", "Daltevia|1.0|1|0", "Mouse|2.0|2|42");
             List<ProductUpdates> updateInfo = new List<ProductUpdates>();
 
             Assert.True(DalteviaSettings.GetUpdateInfo(ref updateInfo));
