@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Ixtelin.Daltevia.Common;
-using Ixtelin.Daltevia.Settings;
 using Ixtelin.Storage;
 using Xunit;
 
