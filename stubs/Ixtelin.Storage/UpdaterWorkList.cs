@@ -20,10 +20,10 @@ namespace Ixtelin.Storage
     public enum ProductID
     {
         DALTEVIA = 0,
-        RAMBLER_ORANGE,
-        RAMBLER_BLACK,
-        RAMBLER_WHITE,
-        RAMBLER_WOW
+        RAMBLER_ORANGE = 42,
+        RAMBLER_BLACK = 43,
+        RAMBLER_WHITE = 44,
+        RAMBLER_WOW = 49
     }
 
     public class UpdateItem

@@ -116,12 +116,12 @@ namespace Ixtelin.Daltevia.Settings.Tests
         [Fact]
         public void UpdateWorklistSetsTheActionOfTheMatchingItems()
         {
-            WriteFile("installed.txt", "Daltevia|1.0|1|0", "Mouse|2.0|2|42");
+            WriteFile("installed.txt", "Daltevia|1.0|1|0", "Mouse|2.0|2|42", "Keyboard||3|43");
             WriteFile("Daltevia.updates.txt", "Daltevia|1.1|1|0", "Mouse|2.1|2|42", "Keyboard|1.0|3|43");
             List<ProductUpdates> updateInfo = new List<ProductUpdates>();
             DalteviaSettings.GetUpdateInfo(ref updateInfo);
             updateInfo.Single(p => p.ProductName == "Mouse").DoUpdate = true;
-            updateInfo.Add(new ProductUpdates { ProductName = "Keyboard", DoUpdate = true });
+            updateInfo.Single(p => p.ProductName == "Keyboard").DoUpdate = true;
 
             Assert.False(DalteviaSettings.UpdateWorklist(new List<ProductUpdates>()));
             Assert.True(DalteviaSettings.UpdateWorklist(updateInfo));
