@@ -290,7 +290,7 @@ namespace Ixtelin.Daltevia.Settings
 
         /// <summary>
         /// Each box needs at least 8 characters. With checkMatch, the new and confirm boxes must
-        /// also hold the same text, compared with string.CompareTo.
+        /// also hold the same characters, compared ordinally.
         /// </summary>
         private bool IsValidNewPassword(PasswordBox currentPBox, string message, bool checkMatch = false)
         {
@@ -313,7 +313,7 @@ namespace Ixtelin.Daltevia.Settings
                 // error; the error from the new box's own check stays shown.
                 if ((txtNewPassword.Password.Length >= 8) && (txtConfirmPassword.Password.Length >= 8))
                 {
-                    if(txtConfirmPassword.Password.CompareTo(txtNewPassword.Password) != 0)
+                    if(txtConfirmPassword.Password != txtNewPassword.Password)
                     {
                         m_ErrorMessage = (string)this.FindResource("ERROR_INVALID_PASSWORD_NOTMATCH");
                         SetError(new List<Control>() { txtConfirmPassword, txtNewPassword }, lblPasswordError);

@@ -215,7 +215,7 @@ namespace Ixtelin.Daltevia.Settings
             // Check for email format
             String emailAccountRegularExpression = @"^([a-zA-Z0-9_\-\.]+)@((\[[0-9]{1,3}" +
                                 @"\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\" +
-                                @".)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$";
+                                @".)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$";
 
             Regex reValidEmailAccount = new Regex(emailAccountRegularExpression);
             if (!reValidEmailAccount.IsMatch(sEmail))
@@ -250,8 +250,8 @@ namespace Ixtelin.Daltevia.Settings
                     // shorter box was already flagged.
                     if (txtPassword.Password.Length >= 8 && txtConfirmPassword.Password.Length >= 8)
                     {
-                        // CompareTo uses a culture-sensitive comparison, not an ordinal one.
-                        if (txtConfirmPassword.Password.CompareTo(txtPassword.Password) != 0)
+                        // An ordinal comparison, so the two must hold the very same characters.
+                        if (txtConfirmPassword.Password != txtPassword.Password)
                         {
                             m_ErrorMessage = (string)FindResource("ERROR_INVALID_PASSWORD_NOTMATCH");
                             SetError(new List<Control> { txtConfirmPassword, txtPassword }, lblPasswordError);

@@ -70,10 +70,10 @@ namespace Ixtelin.Daltevia.Settings
             Dialogs.HideLoadingDialog();
             if (bLoginStatus)
             {
-                // Saved credentials keep their stored user name and password and only take the new
-                // RememberMe flag; the typed values are saved only when nothing was saved yet.
+                // Saved credentials of the same user name and password only take the new
+                // RememberMe flag; otherwise the typed values are saved.
                 SavedCredentials Credentials = SavedCredentials.LoadCredentials(); 
-                if (Credentials == null)
+                if (Credentials == null || Credentials.UserName != username || Credentials.GetPassword() != password)
                 {
                     Credentials = new SavedCredentials(username, password, m_IsRememberInfo);
                 }                
@@ -238,7 +238,7 @@ namespace Ixtelin.Daltevia.Settings
                 return false;
             }
 
-            String patternEmail = @"^([a-zA-Z0-9_\-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$";
+            String patternEmail = @"^([a-zA-Z0-9_\-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([a-zA-Z0-9\-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$";
             Regex rgx = new Regex(patternEmail);
             if (!rgx.IsMatch(szEmail))
             {

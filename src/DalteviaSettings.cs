@@ -149,10 +149,15 @@ namespace Ixtelin.Daltevia.Settings
             {
                 return false;
             }
+            UpdaterWorkList currentList = UpdateCurrentWorkList();
+            if (currentList == null)
+            {
+                return false;
+            }
             // Only items whose DisplayName matches a product are changed. DoUpdate false gives
             // Ignore; otherwise an empty CurrentVersion gives Install, and anything else gives
             // Update.
-            var productUpdates = from current in UpdaterWorkList.Current.WorkList
+            var productUpdates = from current in currentList.WorkList
                                  join product in products on current.UpdateItem.DisplayName equals product.ProductName
                                  select new { current, product };
 
@@ -171,13 +176,13 @@ namespace Ixtelin.Daltevia.Settings
         {
             UpdaterWorkList current = UpdateCurrentWorkList();
             UpdaterWorkList previous = UpdaterWorkList.Previous;
-            if(current == null || current.UpdatesCompleted >= current.UpdatesRequired)
+            if(current == null || previous == null || current.UpdatesCompleted >= current.UpdatesRequired)
             {
                 return false;
             }
 
             // Pending means the current list has outstanding updates and some item with the same
-            // DisplayName has a different version.
+            // DisplayName has a different version; with no previous list, no item has one.
             var updateCnt = from c in current.WorkList
                             join p in previous.WorkList on c.UpdateItem.DisplayName equals p.UpdateItem.DisplayName
                             where c.UpdateItem.Version != p.UpdateItem.Version
@@ -200,7 +205,8 @@ namespace Ixtelin.Daltevia.Settings
            var newUpdates = current.WorkList.Where(c => c.UpdateItem.USBProductID != 0)
                                         .Select(c => new { c.UpdateItem.DisplayName, Pid = c.UpdateItem.USBProductID });
 
-           var oldUpdates = previous.WorkList.Select(p => new { p.UpdateItem.DisplayName, Pid = p.UpdateItem.USBProductID });
+           // With no previous list, as on a first run, every device of the current list is new.
+           var oldUpdates = (previous == null ? new List<UpdaterWorkItem>() : previous.WorkList).Select(p => new { p.UpdateItem.DisplayName, Pid = p.UpdateItem.USBProductID });
 
            // The anonymous types compare by value, so a (DisplayName, Pid) pair counts as new if
            // either part differs from the previous list.

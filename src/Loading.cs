@@ -25,10 +25,13 @@ namespace Ixtelin.Daltevia.Settings
                 dlg.ShowDialog();
         }
 
+        /// <summary>
+        /// The dialog is closed on its own thread, so this may be called from any thread.
+        /// </summary>
         static public void HideMe()
         {
             if (dlg != null)
-                dlg.Close();
+                dlg.Dispatcher.Invoke(new Action(dlg.Close));
             // Forces a collection after closing, even when dlg is null.
             System.GC.Collect();
         }

@@ -143,6 +143,10 @@ namespace Ixtelin.Daltevia.Settings.Tests
             WriteFile("Daltevia.updates.txt", "Daltevia|1.0|1|0", "Mouse|2.1|2|42");
             Singleton<MainStorage>.Instance.CheckForUpdates("Daltevia");
             Assert.True(DalteviaSettings.CheckforPendingUpdates());
+
+            // A first run: nothing installed yet, so no installed product has another version.
+            File.Delete(Path.Combine(m_Folder, "installed.txt"));
+            Assert.False(DalteviaSettings.CheckforPendingUpdates());
         }
 
         [Fact]
@@ -154,6 +158,11 @@ namespace Ixtelin.Daltevia.Settings.Tests
 
             Assert.True(DalteviaSettings.CheckforPendingInstall(ref pids));
             Assert.Equal(new int[] { 43 }, pids);
+
+            // A first run: nothing installed yet, so every device of the catalogue is new.
+            File.Delete(Path.Combine(m_Folder, "installed.txt"));
+            Assert.True(DalteviaSettings.CheckforPendingInstall(ref pids));
+            Assert.Equal(new int[] { 42, 43 }, pids);
         }
     }
 }
