@@ -53,18 +53,16 @@ namespace Ixtelin.Daltevia.Settings
         #region UI events -> Theme /////////////////////////////////////////////
 
         /// <summary>
-        /// 42, 43, 44 and 49 are the same values as Pids.PID_SWTOR_MOUSE, PID_SWTOR_KB,
-        /// PID_SWTOR_HS and PID_SWTOR_WMOUSE in NotificationDialog. Any other value leaves the
-        /// default styles.
+        /// Any other value leaves the default styles.
         /// </summary>
         private void ChangeTheme(int Pid)
         {
             switch (Pid)
             {
-                case 42:
-                case 43:
-                case 44:
-                case 49:
+                case Pids.PID_SWTOR_MOUSE:
+                case Pids.PID_SWTOR_KB:
+                case Pids.PID_SWTOR_HS:
+                case Pids.PID_SWTOR_WMOUSE:
                     this.Style = (Style)this.FindResource("SwtorWindow");
                     this.lblHeader.Style = (Style)this.FindResource("SwtorHeader");
                     Style swtorSubHeader = (Style)this.FindResource("SwtorSubHeader");
