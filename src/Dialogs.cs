@@ -83,11 +83,7 @@ namespace Ixtelin.Daltevia.Settings
             if (string.IsNullOrEmpty(cred.Password))
                 return false;
 
-            bool result;
-
-            result = DalteviaSettings.CachedLogin(cred.UserName, cred.GetPassword());
-            
-            return result;
+            return DalteviaSettings.CachedLogin(cred.UserName, cred.GetPassword());
         }
 
         static private bool requestLogin()
@@ -111,7 +107,7 @@ namespace Ixtelin.Daltevia.Settings
 
             if (dialogResult != null)
             {
-                if (((bool)dialogResult) == true)
+                if (dialogResult == true)
                 {
                     return true;
                 }
@@ -205,8 +201,8 @@ namespace Ixtelin.Daltevia.Settings
         static public bool CheckForPendingInstall()
         {
             // The array filled through ref is thrown away; only the boolean result is returned.
-            int[] x = new int[0];
-            return DalteviaSettings.CheckforPendingInstall(ref x);
+            int[] pids = new int[0];
+            return DalteviaSettings.CheckforPendingInstall(ref pids);
         }
     }
 }
