@@ -210,16 +210,16 @@ namespace Ixtelin.Daltevia.Settings
 
            // The anonymous types compare by value, so a (DisplayName, Pid) pair counts as new if
            // either part differs from the previous list.
-           var invalidDevices = newUpdates.Except(oldUpdates);
-           if (invalidDevices == null || invalidDevices.Count() == 0)
+           var newDevices = newUpdates.Except(oldUpdates);
+           if (newDevices == null || newDevices.Count() == 0)
            {
                return false; 
            }
-           Pids = new int[invalidDevices.Count()];
+           Pids = new int[newDevices.Count()];
            int i = 0;
-           foreach (var pid in invalidDevices)
+           foreach (var device in newDevices)
            {
-               int p = (int)pid.Pid;
+               int p = device.Pid;
                if (p > 0)
                {
                    Pids[i++] = p;
