@@ -51,7 +51,7 @@ namespace Ixtelin.Daltevia.Settings
 
         private void btnCreateAccount_Click(object sender, RoutedEventArgs e)
         {
-            string xmlData;
+            string message;
 
             m_ErrorMessage = "";
             btnCreateAccount.Focus();
@@ -70,11 +70,11 @@ namespace Ixtelin.Daltevia.Settings
             Dialogs.ShowLoadingDialog(LoadingState.VERIFY_ACCOUNT);
             // On failure RegisterUser replaces this by ref with comma-separated error codes, which
             // ProcessError splits.
-            xmlData = "Success";
+            message = "Success";
             string EmailID = txtUserName.Text;
             string passwd = txtPassword.Password;
-            int PID = 0;
-            var result = DalteviaSettings.RegisterUser(EmailID, passwd, ref PID, ref xmlData);
+            int status = 0;
+            var result = DalteviaSettings.RegisterUser(EmailID, passwd, ref status, ref message);
             Cursor = Cursors.Arrow;
             Dialogs.HideLoadingDialog();
             Activate(); 
@@ -90,7 +90,7 @@ namespace Ixtelin.Daltevia.Settings
             }
             else
             {
-                ProcessError(xmlData);
+                ProcessError(message);
             }
         }
 
