@@ -290,26 +290,26 @@ namespace Ixtelin.Daltevia.Settings
 
             if (isChecked)
             {
-                var currentPriorityProduct =
+                var lowerPriorityProducts =
                         from p in tempList
                         where p.Priority < currItem.Priority
                         where !p.DoUpdate
                         select p;
 
-                foreach (ProductUpdates product in currentPriorityProduct)
+                foreach (ProductUpdates product in lowerPriorityProducts)
                 {
                     product.DoUpdate = true;
                 }
             }
             else
             {
-                var equalUpdatesProduct =
+                var higherPriorityProducts =
                         from p in tempList
                         where p.Priority > currItem.Priority
                         where p.DoUpdate
                         select p;
 
-                foreach (ProductUpdates product in equalUpdatesProduct)
+                foreach (ProductUpdates product in higherPriorityProducts)
                 {
                     product.DoUpdate = false;
                 }
